@@ -1,0 +1,11 @@
+using System;
+
+namespace EasyLicense.DesignData
+{
+    public interface ILicenseRestriction : ICloneable
+    {
+        string GetRestrictionName();
+
+        EasyLicense.ILicenseRestriction ConvertToRuntime(EasyLicense.LicenseData licData);
+    }
+}

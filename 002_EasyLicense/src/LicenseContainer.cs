@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace EasyLicense
+{
+    class LicenseContainer
+    {
+        public byte[] rawData;
+        public List<LicenseData> licenses;
+    }
+}
