@@ -171,7 +171,7 @@ namespace EasyLicense
 		/// </summary>
 		/// <param name="appId"></param>
 		/// <param name="compId"></param>
-		public static void DeleteFromStore(Guid appId, Guid compId)
+		public static void DeleteFromStore(Guid appId, int compId)
 		{
             IsolatedStorageFile isoStore = IsolatedStorageFile.GetStore(IsolatedStorageScope.User
                 | IsolatedStorageScope.Assembly, null, null);

@@ -17,7 +17,8 @@ namespace EasyLicense
 	public class LicenseData
 	{
 		/// <summary>
-		/// Holds the full signature-plus-data block read by LoadLicFile; not serialized, so it is
+		/// Holds the whole block read by LoadLicFile, length header included, as SaveLicFile wrote
+		/// it, so LoadLicFile can read it again; not serialized, so it is
 		/// null on licenses not loaded from a file.
 		/// </summary>
 		[NonSerialized()]
@@ -192,7 +193,9 @@ namespace EasyLicense
 
 			if (res == null) return null;
 
-			res._signedData = licarray;
+			res._signedData = new byte[nextlen + 4];
+			BitConverter.GetBytes(nextlen).CopyTo(res._signedData, 0);
+			licarray.CopyTo(res._signedData, 4);
 
 			//Search the key list for a matching keyprovider id
 			CryptoKeyProvider key = null;

@@ -6,13 +6,14 @@ namespace EasyLicense
     [Serializable]
     public class LicenseRestrictionMACAddress : ILicenseRestriction
     {
-        PhysicalAddress _macAddress = PhysicalAddress.Parse("");
+        // Held as bytes, since PhysicalAddress is not serializable
+        byte[] _macAddress = new byte[0];
 
 
         public PhysicalAddress MacAddress
         {
-            get { return _macAddress; }
-            set { _macAddress = value; }
+            get { return new PhysicalAddress(_macAddress); }
+            set { _macAddress = value.GetAddressBytes(); }
         }
 
         #region ILicenseRestriction Members
@@ -21,7 +22,7 @@ namespace EasyLicense
         {
             foreach (PhysicalAddress macAddr in Utils.GetMACAddresses())
             {
-                if (macAddr.Equals(_macAddress))
+                if (macAddr.Equals(MacAddress))
                     return true;
             }
             return false;

@@ -16,7 +16,7 @@ namespace EasyLicense
         public bool ValidateRestriction(LicenseContext context, Type type, object instance,
             LicenseData curLic, ref bool bRestart)
         {
-            DataStore _dataStore = EasyLicenseProvider.LoadFromStore(curLic.AppID, this.GetHashCode())
+            DataStore _dataStore = EasyLicenseProvider.LoadFromStore(curLic.AppID, 2)
                 as DataStore;
 
             if (_dataStore == null)
@@ -28,7 +28,7 @@ namespace EasyLicense
             TimeSpan diffTime = DateTime.Now - _dataStore.startTime;
             TimeSpan times = DateTime.Now - _dataStore.lastTime;
             _dataStore.lastTime = DateTime.Now;
-            EasyLicenseProvider.SaveToStore(curLic.AppID, this.GetHashCode(), _dataStore);
+            EasyLicenseProvider.SaveToStore(curLic.AppID, 2, _dataStore);
  
             bool bValid = false;
             if (diffTime < this.TrialTime && times.TotalMinutes >= 0)

@@ -7,7 +7,8 @@ namespace EasyLicense.DesignData
     [Serializable]
     public class LicenseRestrictionMACAddress : ILicenseRestriction, ICloneable
     {
-        PhysicalAddress _macAddress = Utils.GetMACAddresses().Count > 0 ? Utils.GetMACAddresses()[0] : null;
+        // Held as bytes, since PhysicalAddress is not serializable
+        byte[] _macAddress = Utils.GetMACAddresses().Count > 0 ? Utils.GetMACAddresses()[0].GetAddressBytes() : null;
 
         #region ICloneable Members
 
@@ -25,7 +26,7 @@ namespace EasyLicense.DesignData
         public EasyLicense.ILicenseRestriction ConvertToRuntime(EasyLicense.LicenseData licData)
         {
             EasyLicense.LicenseRestrictionMACAddress curRestriction = new EasyLicense.LicenseRestrictionMACAddress();
-            curRestriction.MacAddress = _macAddress;
+            curRestriction.MacAddress = new PhysicalAddress(_macAddress);
             return curRestriction;
 
         }
@@ -36,11 +37,11 @@ namespace EasyLicense.DesignData
         {
             get
             {
-                return _macAddress.ToString();
+                return new PhysicalAddress(_macAddress).ToString();
             }
             set
             {
-                _macAddress = PhysicalAddress.Parse(value);
+                _macAddress = PhysicalAddress.Parse(value).GetAddressBytes();
             }
         }
 
