@@ -9,7 +9,7 @@ using System.IO;
 namespace EasyLicense.Server
 {
     [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [WebService(Namespace = "http://www.BelvoNo.example/EasyLicense/")]
+    [WebService(Namespace = "http://www.BelvoNo.com/EasyLicense/")]
     public class ActivationServer : System.Web.Services.WebService 
     {
         public ActivationServer()
