@@ -20,6 +20,8 @@ namespace Security.Tests
         static LicensingFixture()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "config"));
+            // EasyBarcode's key is read only if its assembly is loaded before the first validation
+            typeof(EasyBarcode.RegisteredComp).Assembly.GetName();
             using (Stream s = typeof(LicensingFixture).Assembly.GetManifestResourceStream("Security.Tests.TestKey.ekey"))
                 Key = CryptoKeyProvider.LoadKeyFile(s);
             Directory.CreateDirectory(Folder);
