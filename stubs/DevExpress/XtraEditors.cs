@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace DevExpress.LookAndFeel
 {
-    public enum LookAndFeelStyle { Default, Office2003 }
+    public enum LookAndFeelStyle { Office2003 }
 
     public class UserLookAndFeel
     {
@@ -17,12 +17,12 @@ namespace DevExpress.LookAndFeel
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum BorderStyles { Default, Office2003 }
+    public enum BorderStyles { Office2003 }
 }
 
 namespace DevExpress.XtraEditors.Mask
 {
-    public enum MaskType { None, Regular }
+    public enum MaskType { Regular }
 
     public class MaskProperties
     {

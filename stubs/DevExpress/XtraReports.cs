@@ -11,13 +11,13 @@ using System.Windows.Forms;
 namespace DevExpress.XtraPrinting
 {
     [Flags]
-    public enum BorderSide { None = 0, Left = 1, Top = 2, Right = 4, Bottom = 8 }
+    public enum BorderSide { Left = 1, Top = 2, Right = 4, Bottom = 8 }
 }
 
 namespace DevExpress.XtraReports.UI
 {
-    public enum ColumnDirection { Default, LeftToRight }
-    public enum MultiColumnMode { None, UseColumnCount }
+    public enum ColumnDirection { LeftToRight }
+    public enum MultiColumnMode { UseColumnCount }
 
     public class StyleUsing
     {

@@ -11,8 +11,6 @@ namespace Security.Tests
     [Collection("Licensing")]
     public class RestrictionTests
     {
-        private const string P = "EasyLicense.EasyLicenseProvider";
-
         [LicenseProvider(typeof(EasyLicenseProvider))] public class Logic1 { }
         [LicenseProvider(typeof(EasyLicenseProvider))] public class Logic2 { }
         [LicenseProvider(typeof(EasyLicenseProvider))] public class Machine1 { }
