@@ -58,6 +58,7 @@ namespace Security.Tests
         public void CloneKeepsTheApplicationAndCopiesRestrictions()
         {
             Design.LicenseData design = NewDesign();
+            design.Licenses[0].Restrictions.Restrictions.Add(new Design.LicenseRestrictionEvent { EventID = "ev1" });
             Design.LicenseData clone = (Design.LicenseData)design.Clone();
 
             Assert.Equal(design.LicenseID, clone.LicenseID);
@@ -65,6 +66,7 @@ namespace Security.Tests
             Assert.Null(clone.Licenses[0].Name);
             Assert.NotSame(design.Licenses[0].Restrictions.Restrictions[0], clone.Licenses[0].Restrictions.Restrictions[0]);
             Assert.Equal("pro", clone.Values["edition"]);
+            Assert.Equal("ev1", ((Design.LicenseRestrictionEvent)clone.Licenses[0].Restrictions.Restrictions[1]).EventID);
             Assert.Equal(clone.LicenseID, clone.ConvertToRuntime(Key.KeyID)[0].AppID);
             Assert.Empty(new Design.LicenseData().ConvertToRuntime(Key.KeyID));
         }

@@ -299,15 +299,13 @@ namespace EasyLicense.DesignData
     [Serializable]
     public class LicenseRestrictionEvent : ILicenseRestriction, ICloneable
     {
-        /// <summary>
-        /// Clone returns a new instance without copying _eventID, so the clone has an empty
-        /// EventID.
-        /// </summary>
         public object Clone()
         {
             LicenseRestrictionEvent res;
             
             res = new LicenseRestrictionEvent();
+
+            res._eventID = _eventID;
 
             return res;
         }
