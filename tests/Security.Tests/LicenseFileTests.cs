@@ -63,7 +63,7 @@ namespace Security.Tests
 
             Assert.Equal(design.LicenseID, clone.LicenseID);
             Assert.NotEqual(design.LicenseID, new Design.LicenseData().LicenseID);
-            Assert.Null(clone.Licenses[0].Name);
+            Assert.Equal("A.First", clone.Licenses[0].Name);
             Assert.NotSame(design.Licenses[0].Restrictions.Restrictions[0], clone.Licenses[0].Restrictions.Restrictions[0]);
             Assert.Equal("pro", clone.Values["edition"]);
             Assert.Equal("ev1", ((Design.LicenseRestrictionEvent)clone.Licenses[0].Restrictions.Restrictions[1]).EventID);

@@ -21,7 +21,10 @@ namespace Security.Tests
         public void ValidatesComponentWithItsLicenseAndCachesIt()
         {
             EasyLicense.LicenseData issued = LicensingFixture.Issue(typeof(Plain), new Design.LicenseRestrictionDesignRuntime());
-            RuntimeLicense lic = (RuntimeLicense)LicenseManager.Validate(typeof(Plain), new Plain());
+            RuntimeLicense lic;
+            // Another reader holds the file open for reading only: the probe must ask for read access alone.
+            using (new FileStream(Path.Combine(LicensingFixture.Folder, "Plain.elic"), FileMode.Open, FileAccess.Read, FileShare.Read))
+                lic = (RuntimeLicense)LicenseManager.Validate(typeof(Plain), new Plain());
 
             Assert.Equal(issued.AppID.ToString(), lic.LicenseKey);
             Assert.Equal(typeof(Plain).FullName, lic.LicenseData.Components[0]);
@@ -80,7 +83,8 @@ namespace Security.Tests
             try
             {
                 Assert.True(LicensingFixture.Validates(typeof(InSharedFolder)));
-                Assert.True(LicensingFixture.Validates(typeof(InAssemblyFolder)));
+                using (new FileStream(moved[1], FileMode.Open, FileAccess.Read, FileShare.Read))
+                    Assert.True(LicensingFixture.Validates(typeof(InAssemblyFolder)));
             }
             finally
             {

@@ -67,8 +67,8 @@ namespace EasyLicense.DesignData
 			res._machineID = _machineID;
 			res._licenseSerial = _licenseSerial;
 			
-			// Each License goes through its copy constructor, which copies only components and
-			// restrictions; Name is left null in the copy.
+			// Each License goes through its copy constructor, which copies its name, components
+			// and restrictions.
 			foreach (License l in _licenses)
 				res._licenses.Add(new License(l));
 			// Values are copied per key; a key with several values arrives as one comma-joined
@@ -202,6 +202,7 @@ namespace EasyLicense.DesignData
 		/// </summary>
 		public License(License src)
 		{
+			_name = src._name;
 			_components = new List<LicenseComponent>();
 			foreach (LicenseComponent lc in src._components)
 				_components.Add(lc);

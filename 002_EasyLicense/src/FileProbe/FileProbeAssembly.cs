@@ -118,22 +118,27 @@ namespace EasyLicense.FileProbe
                 case ProbeType.EntryAssemblyFolder:
                     // Unlike GetFiles, nothing here catches errors, so a missing file or a null
                     // assembly throws to the caller.
-                    stream = new FileStream(fileName, FileMode.Open);
+                    stream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                     break;
             }
 
             List<LicenseData> licData = new List<LicenseData>();
             // A file may hold several license blocks; each LoadLicFile call consumes one, and
             // rejected blocks are simply skipped.
-            while (stream.Position < stream.Length)
+            try
             {
-                LicenseData data = LicenseData.LoadLicFile(stream, 
-                    EasyLicenseProvider.GetKeyProviderList());
-                if (data != null)
-                    licData.Add(data);
+                while (stream.Position < stream.Length)
+                {
+                    LicenseData data = LicenseData.LoadLicFile(stream, 
+                        EasyLicenseProvider.GetKeyProviderList());
+                    if (data != null)
+                        licData.Add(data);
+                }
             }
-
-            stream.Close();
+            finally
+            {
+                stream.Close();
+            }
 
             // Only licenses whose component list covers the requested type are returned.
             List<LicenseData> prevalidated = new List<LicenseData>();

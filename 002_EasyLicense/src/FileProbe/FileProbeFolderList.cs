@@ -38,17 +38,23 @@ namespace EasyLicense.FileProbe
 
         public List<LicenseData> OpenLicense(string fileName, Type requestedType)
         {
-            FileStream fs = new FileStream(fileName, FileMode.Open);
+            FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             List<LicenseData> curDataList = new List<LicenseData>();
 
             LicenseData curData;
-            while (fs.Position < fs.Length)
+            try
             {
-                curData = LicenseData.LoadLicFile(fs, EasyLicenseProvider.GetKeyProviderList());
-                if(curData!=null)
-                    curDataList.Add(curData);
+                while (fs.Position < fs.Length)
+                {
+                    curData = LicenseData.LoadLicFile(fs, EasyLicenseProvider.GetKeyProviderList());
+                    if(curData!=null)
+                        curDataList.Add(curData);
+                }
             }
-            fs.Close();
+            finally
+            {
+                fs.Close();
+            }
 
             List<LicenseData> retList = new List<LicenseData>();
 

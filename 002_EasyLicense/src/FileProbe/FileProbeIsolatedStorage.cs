@@ -47,15 +47,20 @@ namespace EasyLicense.FileProbe
                 List<LicenseData> licData = new List<LicenseData>();
 
                 // Reads every block in the file, the same way as the assembly probe.
-                while (stream.Position < stream.Length)
+                try
                 {
-                    LicenseData data = LicenseData.LoadLicFile(stream,
-                        EasyLicenseProvider.GetKeyProviderList());
-                    if (data != null)
-                        licData.Add(data);
+                    while (stream.Position < stream.Length)
+                    {
+                        LicenseData data = LicenseData.LoadLicFile(stream,
+                            EasyLicenseProvider.GetKeyProviderList());
+                        if (data != null)
+                            licData.Add(data);
+                    }
                 }
-
-                stream.Close();
+                finally
+                {
+                    stream.Close();
+                }
 
                 foreach (LicenseData data in licData)
                 {

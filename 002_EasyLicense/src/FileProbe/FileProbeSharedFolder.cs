@@ -32,13 +32,19 @@ namespace EasyLicense.FileProbe
             FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             List<LicenseData> licList = new List<LicenseData>();
 
-            while (fs.Position < fs.Length)
+            try
             {
-                LicenseData _license = LicenseData.LoadLicFile(fs, EasyLicenseProvider.GetKeyProviderList());
-                if (_license != null)
-                    licList.Add(_license);
+                while (fs.Position < fs.Length)
+                {
+                    LicenseData _license = LicenseData.LoadLicFile(fs, EasyLicenseProvider.GetKeyProviderList());
+                    if (_license != null)
+                        licList.Add(_license);
+                }
             }
-            fs.Close();
+            finally
+            {
+                fs.Close();
+            }
 
             // preliminary check
             List<LicenseData> validList = new List<LicenseData>();

@@ -21,7 +21,7 @@ namespace EasyLicense.Server
         public virtual bool Activate(byte[] curLicense, out byte[] newLicense, string machineID)
         {
             IFormatter formatter = new BinaryFormatter();
-            FileStream fs = new FileStream(Context.Server.MapPath("App_Data\\ActivationPackage.epkg"), FileMode.Open);
+            FileStream fs = new FileStream(Context.Server.MapPath("App_Data\\ActivationPackage.epkg"), FileMode.Open, FileAccess.Read);
             List<KeyContainer> ContList = (List<KeyContainer>)formatter.Deserialize(fs);
             fs.Close();
 

@@ -23,7 +23,7 @@ namespace EasyLicense.Server
         public virtual bool Register(byte[] curLicense, out byte[] newLicense, string serialNumber, string regInfoXml)
         {
             IFormatter ser = new BinaryFormatter();
-            FileStream inFile = new FileStream(Context.Server.MapPath("App_Data\\Package.epkg"), FileMode.Open);
+            FileStream inFile = new FileStream(Context.Server.MapPath("App_Data\\Package.epkg"), FileMode.Open, FileAccess.Read);
             List<KeyContainer> keyContainerList = (List<KeyContainer>)ser.Deserialize(inFile);
             inFile.Close();
 
