@@ -2,7 +2,7 @@
 # Serves ActivationService.asmx and RegistrationService.asmx at http://localhost:2033/ActivationService/
 # (the URLs of Properties/Settings.Designer.cs) with fastcgi-mono-server4 behind nginx.
 #   serve.sh start | stop
-# SITE (default 002_EasyLicense/site) is where the site is laid out: the vendor puts the packages
+# SITE (default EasyLicense/site) is where the site is laid out: the vendor puts the packages
 # ActivationPackage.epkg and Package.epkg into $SITE/App_Data. BIN (default the Debug build output)
 # holds EasyLicense.dll and its System.Management stand-in.
 HERE=$(cd "$(dirname "$0")" && pwd)
