@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace EasyLicense
 {
     /// <summary>
-    /// Cache keyed by component type. Shown code takes no locks, so callers must serialize access
+    /// Cache keyed by component type. It takes no locks, so callers must serialize access
     /// across threads.
     /// </summary>
     internal static class LicenseCache
@@ -26,10 +26,10 @@ namespace EasyLicense
             // caller can validate again.
             if (s_Cache.ContainsKey(type))
             {
-                if ((bool)(((LicenseCacheEntry)(s_Cache[type])).IsValid))
+                if (s_Cache[type].IsValid)
                 {
-                    ((LicenseCacheEntry)(s_Cache[type])).LastAccess = DateTime.Now;
-                    return ((LicenseCacheEntry)(s_Cache[type])).ValidLicense;
+                    s_Cache[type].LastAccess = DateTime.Now;
+                    return s_Cache[type].ValidLicense;
                 }
                 else
                     s_Cache.Remove(type);
@@ -52,7 +52,7 @@ namespace EasyLicense
         {
             // Only marks the entry; removal happens in GetLicense. An unknown type is ignored.
             if (s_Cache.ContainsKey(type))
-                ((LicenseCacheEntry)(s_Cache[type])).IsValid = false;
+                s_Cache[type].IsValid = false;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace EasyLicense
                 {
                     // only return false if all restrictions return false
                     if (restriction.ValidateRestriction(context, type, instance, curLic, ref bRestart) == true)
-                        return true; ;
+                        return true;
                 }
                 return false;
             }
