@@ -64,7 +64,7 @@ namespace EasyBarcode
 			this.textEditSerial.Properties.Mask.UseMaskAsDisplayFormat = true;
 			this.textEditSerial.Size = new System.Drawing.Size(228, 20);
 			this.textEditSerial.TabIndex = 4;
-			this.textEditSerial.TextChanged += new System.EventHandler(this.richTextBoxSerial_TextChanged);
+			this.textEditSerial.TextChanged += new System.EventHandler(this.textEditSerial_TextChanged);
 			// 
 			// simpleButtonRegister
 			// 
@@ -166,7 +166,7 @@ namespace EasyBarcode
 		/// <summary>
 		/// Every edit rechecks the serial against the licence, enabling Register only on success.
 		/// </summary>
-		private void richTextBoxSerial_TextChanged(object sender, System.EventArgs e)
+		private void textEditSerial_TextChanged(object sender, System.EventArgs e)
 		{
 			simpleButtonRegister.Enabled = true;
 			label1.Visible = false;

@@ -12,9 +12,9 @@ namespace EasyLicense
     {
         private Type _handlerType;
 
-        public EventHandlerAttribute(Type handlerTpe)
+        public EventHandlerAttribute(Type handlerType)
         {
-            _handlerType = handlerTpe;
+            _handlerType = handlerType;
         }
 
         /// <summary>

@@ -317,7 +317,7 @@ namespace EasyLicense.DesignData
 
             licEvt.EventID = _eventID;
 
-            return (EasyLicense.ILicenseRestriction)licEvt;
+            return licEvt;
         }
 
         private string _eventID = "";
@@ -364,12 +364,12 @@ namespace EasyLicense.DesignData
 
         public EasyLicense.ILicenseRestriction ConvertToRuntime(EasyLicense.LicenseData licData)
         {
-            EasyLicense.LicenseRestrictionWeakSerial licEvt = new EasyLicense.LicenseRestrictionWeakSerial();
+            EasyLicense.LicenseRestrictionWeakSerial curRestriction = new EasyLicense.LicenseRestrictionWeakSerial();
 
-            licEvt.SeedMin = _seedMin;
-            licEvt.SeedMax = _seedMax;
+            curRestriction.SeedMin = _seedMin;
+            curRestriction.SeedMax = _seedMax;
 
-            return (EasyLicense.ILicenseRestriction)licEvt;
+            return curRestriction;
         }
 
         private int _seedMin = 1;
@@ -426,7 +426,7 @@ namespace EasyLicense.DesignData
 			// int.MinValue..int.MaxValue do not overflow.
 			long range = (long)_seedMax - _seedMin;
 			// With the defaults 1 and 10000 the range is 9999, so a random 4000000000 gives 1 +
-			// 4000000000 % 9999 = 1 + 400 = 401.
+			// 4000000000 % 9999 = 1 + 40 = 41.
 			return (int)(_seedMin + BitConverter.ToUInt32(buffer, 0) % range);
 		}
 
@@ -464,13 +464,13 @@ namespace EasyLicense.DesignData
 
         public EasyLicense.ILicenseRestriction ConvertToRuntime(EasyLicense.LicenseData licData)
         {
-            EasyLicense.LicenseRestrictionApplicationInstance licEvt = 
+            EasyLicense.LicenseRestrictionApplicationInstance curRestriction = 
                 new EasyLicense.LicenseRestrictionApplicationInstance();
 
-            licEvt.InstanceID = _instanceID;
-            licEvt.InstanceCount = _instanceCount;
+            curRestriction.InstanceID = _instanceID;
+            curRestriction.InstanceCount = _instanceCount;
 
-            return (EasyLicense.ILicenseRestriction)licEvt;
+            return curRestriction;
         }
 
         /// <summary>
@@ -527,12 +527,12 @@ namespace EasyLicense.DesignData
 
         public EasyLicense.ILicenseRestriction ConvertToRuntime(EasyLicense.LicenseData licData)
         {
-            EasyLicense.LicenseRestrictionActivation licEvt = 
+            EasyLicense.LicenseRestrictionActivation curRestriction = 
                 new EasyLicense.LicenseRestrictionActivation();
 
-            licEvt.GracePeriod = _gracePeriod;
+            curRestriction.GracePeriod = _gracePeriod;
 
-            return (EasyLicense.ILicenseRestriction)licEvt;
+            return curRestriction;
         }
 
         /// <summary>
@@ -579,12 +579,12 @@ namespace EasyLicense.DesignData
 
         public EasyLicense.ILicenseRestriction ConvertToRuntime(EasyLicense.LicenseData licData)
         {
-            EasyLicense.LicenseRestrictionHostName licEvt = 
+            EasyLicense.LicenseRestrictionHostName curRestriction = 
                 new EasyLicense.LicenseRestrictionHostName();
 
-            licEvt.HostName = _hostName;
+            curRestriction.HostName = _hostName;
 
-            return (EasyLicense.ILicenseRestriction)licEvt;
+            return curRestriction;
         }
 
         private string _hostName = "";
@@ -628,11 +628,11 @@ namespace EasyLicense.DesignData
 
         public EasyLicense.ILicenseRestriction ConvertToRuntime(EasyLicense.LicenseData licData)
         {
-            EasyLicense.LicenseRestrictionTimeTrial licEvt = new EasyLicense.LicenseRestrictionTimeTrial();
+            EasyLicense.LicenseRestrictionTimeTrial curRestriction = new EasyLicense.LicenseRestrictionTimeTrial();
 
-            licEvt.TrialTime = _trialTime;
+            curRestriction.TrialTime = _trialTime;
 
-            return (EasyLicense.ILicenseRestriction)licEvt;
+            return curRestriction;
         }
 
         /// <summary>
